@@ -434,6 +434,10 @@ namespace xoom.net
 
 				if (this.timer != null)
 					this.timer.Dispose();
+
+				// Mono's NotifyIcon does not join the container it is given, and its finalizer
+				// fails once the exit has closed the display.
+				this.trayIcon.Dispose();
 					
 				if( this.components != null )
 					this.components.Dispose();

@@ -1,0 +1,25 @@
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+
+namespace xoom.net
+{
+	/// <summary>
+	/// The picture box of the magnifier. It chooses how the small capture is stretched, because a
+	/// magnifier shows each screen pixel as a sharp block unless smooth scaling is asked for.
+	/// </summary>
+	public class CapturePictureBox : PictureBox
+	{
+		/// <summary>
+		/// Quality Zoom: true draws the stretched capture smoothly (high-quality bicubic), false
+		/// draws each captured pixel as a sharp square block (nearest neighbour, no half-pixel shift).
+		/// </summary>
+		public bool ce;
+
+		protected override void OnPaint( PaintEventArgs e )
+		{
+			e.Graphics.InterpolationMode = this.ce ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
+			e.Graphics.PixelOffsetMode = this.ce ? PixelOffsetMode.Default : PixelOffsetMode.Half;
+			base.OnPaint( e );
+		}
+	}
+}
