@@ -77,17 +77,12 @@ namespace xoom.net.Tests
 		}
 
 		/// <summary>
-		/// Each step (such as "keydown alt") goes to the X server, then messages are pumped for
-		/// 60 ms, so the keyboard hook sees every change.
+		/// One xdotool call holds each step (such as "keydown alt") for 60 ms while messages are
+		/// pumped, so the keyboard hook sees every change in its own time.
 		/// </summary>
 		private static void Press(params string[] steps)
 		{
-			foreach( string step in steps )
-			{
-				Run( "xdotool", step );
-				DateTime until = DateTime.Now.AddMilliseconds( 60 );
-				WaitFor( () => DateTime.Now >= until );
-			}
+			Run( "xdotool", string.Join( " sleep 0.06 ", steps ) + " sleep 0.06" );
 		}
 
 		private void WaitForHotkeys()
@@ -124,17 +119,24 @@ namespace xoom.net.Tests
 				Assert.True( this.form.Visible );
 				Assert.True( WaitFor( () => this.form.Left == 267 && this.form.Top == 267 ) );
 				Assert.True( WaitFor( () => this.Get<Label>( "labelMousePosition" ).Text == "Cursor: x=251, y=251" ) );
-				Assert.True( WaitFor( () => {
-					Bitmap picture = (Bitmap)this.Picture();
-					if( picture.Width != 32 || picture.Height != 32 )
-						return false;
-					for( int x = 0; x < 32; x++ )
-						for( int y = 0; y < 32; y++ )
-							if( picture.GetPixel( x, y ).ToArgb() != Color.Red.ToArgb() )
-								return false;
-					return true;
-				} ) );
+				Assert.True( WaitFor( () => this.PictureIsAll( Color.Red ) ) );
+
+				// the capture follows the screen as it changes
+				window.BackColor = Color.Blue;
+				Assert.True( WaitFor( () => this.PictureIsAll( Color.Blue ) ) );
 			}
+		}
+
+		private bool PictureIsAll(Color colour)
+		{
+			Bitmap picture = (Bitmap)this.Picture();
+			if( picture.Width != 32 || picture.Height != 32 )
+				return false;
+			for( int x = 0; x < 32; x++ )
+				for( int y = 0; y < 32; y++ )
+					if( picture.GetPixel( x, y ).ToArgb() != colour.ToArgb() )
+						return false;
+			return true;
 		}
 
 		[Fact]
