@@ -350,7 +350,10 @@ namespace xoom.net.Tests
 					// the box is titled like the magnifier: two such windows shown
 					Assert.True( WaitFor( () => Run( "xdotool", "search --onlyvisible --name ^xoom$" ).Trim().Split( '\n' ).Length > 1 ) );
 					Assert.False( second.HasExited );
-					Run( "xdotool", "key Return" );
+					// X without a window manager gives the keys to the window under the pointer,
+					// and the box stands in the middle of the screen
+					Rectangle screen = Screen.PrimaryScreen.Bounds;
+					Run( "xdotool", "mousemove " + screen.Width / 2 + " " + screen.Height / 2 + " key Return" );
 					Assert.True( WaitFor( () => second.HasExited ) );
 					Assert.Equal( 100, second.ExitCode );
 				}
