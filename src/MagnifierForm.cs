@@ -151,8 +151,8 @@ namespace xoom.net
 		}
 
 		/// <summary>
-		/// Runs on a thread-pool thread. isBusy drops ticks that arrive while an earlier tick is
-		/// still capturing, so captures never overlap.
+		/// Runs on a thread-pool thread and hands the capture to the UI thread. isBusy drops ticks
+		/// that arrive while an earlier tick is still capturing.
 		/// </summary>
 		private void TimerTick(Object state)
 		{
@@ -205,13 +205,18 @@ namespace xoom.net
 				if( cursorY <= sourceSize/2 )
 					formTop = sourceSize;
 
-				CaptureScreen( sourceX, sourceY );
-						
-				base.Left = formLeft;
-				base.Top = formTop;
+				// The capture and the form, label and picture box belong to the UI thread, where
+				// InitializeCapture and StopCapture run too.
+				this.Invoke( (MethodInvoker)delegate
+				{
+					CaptureScreen( sourceX, sourceY );
+							
+					base.Left = formLeft;
+					base.Top = formTop;
 
-				// Coordinates are shown 1-based.
-				labelMousePosition.Text = "Cursor: x=" + (cursorX+1).ToString() + ", y=" + (cursorY+1).ToString();
+					// Coordinates are shown 1-based.
+					labelMousePosition.Text = "Cursor: x=" + (cursorX+1).ToString() + ", y=" + (cursorY+1).ToString();
+				} );
 			}
 			catch(Exception ex)
 			{
@@ -280,6 +285,7 @@ namespace xoom.net
 			{
 				if( reset == true )
 				{
+					this.StopCapture();
 					captureBitmap = null;
 					bitmapGraphics = null;
 					screenGraphics = null;
@@ -314,9 +320,10 @@ namespace xoom.net
 
 			try
 			{
-				captureBitmap = null;
 				bitmapGraphics.Dispose();
 				bitmapGraphics = null;
+				captureBitmap.Dispose();
+				captureBitmap = null;
 				screenGraphics.Dispose();
 				screenGraphics = null;
 			}
@@ -329,7 +336,7 @@ namespace xoom.net
 		/// <summary>
 		/// Both device contexts must be released before the bitmap is cloned. GDI+ objects cannot
 		/// be used while their HDC is held. The clone is handed to the picture box so the next
-		/// capture does not overwrite the shown image.
+		/// capture does not overwrite the shown image, and the image it replaces is disposed.
 		/// </summary>
 		private void CaptureScreen(int sourceX, int sourceY)
 		{
@@ -346,7 +353,9 @@ namespace xoom.net
 				
 				screenGraphics.ReleaseHdc(screenDc);
 				bitmapGraphics.ReleaseHdc(bitmapDc);
+				Image shownImage = pictureBox.Image;
 				pictureBox.Image = captureBitmap.Clone() as Image;
+				shownImage.Dispose();
 
 				mutex.Close();
 			}

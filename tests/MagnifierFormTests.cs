@@ -18,6 +18,12 @@ namespace xoom.net.Tests
 	{
 		private MagnifierForm form;
 
+		public MagnifierFormTests()
+		{
+			// as under a debugger on Windows: a control touched off its own thread throws
+			Control.CheckForIllegalCrossThreadCalls = true;
+		}
+
 		public void Dispose()
 		{
 			if( this.form != null )
@@ -120,6 +126,11 @@ namespace xoom.net.Tests
 				Assert.True( WaitFor( () => this.form.Left == 267 && this.form.Top == 267 ) );
 				Assert.True( WaitFor( () => this.Get<Label>( "labelMousePosition" ).Text == "Cursor: x=251, y=251" ) );
 				Assert.True( WaitFor( () => this.PictureIsAll( Color.Red ) ) );
+
+				// each capture disposes the picture it replaces
+				Image shown = this.Picture();
+				Assert.True( WaitFor( () => this.Picture() != shown ) );
+				Assert.Throws<ArgumentException>( () => shown.Width );
 
 				// the capture follows the screen as it changes
 				window.BackColor = Color.Blue;
