@@ -13,12 +13,12 @@ namespace xoom.net
 		/// Quality Zoom: true draws the stretched capture smoothly (high-quality bicubic), false
 		/// draws each captured pixel as a sharp square block (nearest neighbour, no half-pixel shift).
 		/// </summary>
-		public bool ce;
+		public bool QualityZoom;
 
 		protected override void OnPaint( PaintEventArgs e )
 		{
-			e.Graphics.InterpolationMode = this.ce ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
-			e.Graphics.PixelOffsetMode = this.ce ? PixelOffsetMode.Default : PixelOffsetMode.Half;
+			e.Graphics.InterpolationMode = this.QualityZoom ? InterpolationMode.HighQualityBicubic : InterpolationMode.NearestNeighbor;
+			e.Graphics.PixelOffsetMode = this.QualityZoom ? PixelOffsetMode.Default : PixelOffsetMode.Half;
 			base.OnPaint( e );
 		}
 	}

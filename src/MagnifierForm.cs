@@ -91,12 +91,12 @@ namespace xoom.net
 					Environment.Exit(100);
 				}
 				
-				this.pictureBox.ce = false;
+				this.pictureBox.QualityZoom = false;
 
 				// set up keyboard hook function
 				this.keyboardHook = new KeyboardHook();
-				this.keyboardHook.ef6d1fe889184841 += new KeyEventHandler(KeyboardHook_KeyDown);
-				this.keyboardHook.cd += new KeyEventHandler(KeyboardHook_KeyUp);
+				this.keyboardHook.KeyDown += new KeyEventHandler(KeyboardHook_KeyDown);
+				this.keyboardHook.KeyUp += new KeyEventHandler(KeyboardHook_KeyUp);
 
 				this.timerCallback = new TimerCallback(TimerTick);
 				// The timer is created stopped. InitializeCapture starts it once the capture
@@ -123,7 +123,7 @@ namespace xoom.net
 				// A failed hook or timer setup makes the whole app unusable, so both are released
 				// and the process exits with -1.
 				if (this.keyboardHook != null)
-					this.keyboardHook.ac2b8ecd963a9a83();
+					this.keyboardHook.Unhook();
 					
 				if (this.timer != null)
 					this.timer.Dispose();
@@ -439,7 +439,7 @@ namespace xoom.net
 			if (disposing)
 			{
 				if (this.keyboardHook != null)
-					this.keyboardHook.ac2b8ecd963a9a83();
+					this.keyboardHook.Unhook();
 
 				if (this.timer != null)
 					this.timer.Dispose();
@@ -481,7 +481,7 @@ namespace xoom.net
 			this.labelMousePosition.TabIndex = 1;
 
 			this.pictureBox.BackColor = System.Drawing.Color.Gray;
-			this.pictureBox.ce = false;
+			this.pictureBox.QualityZoom = false;
 			this.pictureBox.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox.Image")));
 			this.pictureBox.Location = new System.Drawing.Point(1, 1);
 			this.pictureBox.Name = "pictureBox";
@@ -644,7 +644,7 @@ namespace xoom.net
 		private void menuItemQualityZoom_Click(object sender, System.EventArgs e)
 		{
 			this.menuItemQualityZoom.Checked = !this.menuItemQualityZoom.Checked;
-			this.pictureBox.ce = this.menuItemQualityZoom.Checked;
+			this.pictureBox.QualityZoom = this.menuItemQualityZoom.Checked;
 		}
 	}
 }

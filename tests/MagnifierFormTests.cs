@@ -243,11 +243,11 @@ namespace xoom.net.Tests
 
 			this.Click( "menuItemQualityZoom" );
 			Assert.True( this.Get<MenuItem>( "menuItemQualityZoom" ).Checked );
-			Assert.True( pictureBox.ce );
+			Assert.True( pictureBox.QualityZoom );
 			this.WaitForHotkeys();
 			Press( "keydown ctrl", "keydown alt", "keydown shift", "keyup shift", "keyup alt", "keyup ctrl" );
 			Assert.False( this.Get<MenuItem>( "menuItemQualityZoom" ).Checked );
-			Assert.False( pictureBox.ce );
+			Assert.False( pictureBox.QualityZoom );
 
 			// hidden, the capture stops and leaves a two-colour picture alone
 			this.DoubleClickTrayIcon();

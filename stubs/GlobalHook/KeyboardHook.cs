@@ -27,9 +27,9 @@ namespace GlobalHook
 		private Timer timer = new Timer();
 
 		/// <summary>A key went down.</summary>
-		public event KeyEventHandler ef6d1fe889184841;
+		public event KeyEventHandler KeyDown;
 		/// <summary>A key came up.</summary>
-		public event KeyEventHandler cd;
+		public event KeyEventHandler KeyUp;
 
 		/// <summary>
 		/// Throws when no X display can be opened, as the program treats a hook it cannot set.
@@ -48,7 +48,7 @@ namespace GlobalHook
 		/// <summary>
 		/// Removes the hook: stops polling and closes the display connection.
 		/// </summary>
-		public void ac2b8ecd963a9a83()
+		public void Unhook()
 		{
 			this.timer.Stop();
 			if( this.display != IntPtr.Zero )
@@ -72,7 +72,7 @@ namespace GlobalHook
 					continue;
 
 				Keys key = ToKeys( (ulong)XkbKeycodeToKeysym( this.display, (byte)code, 0, 0 ) );
-				KeyEventHandler handler = down ? this.ef6d1fe889184841 : this.cd;
+				KeyEventHandler handler = down ? this.KeyDown : this.KeyUp;
 				if( key != Keys.None && handler != null )
 					handler( this, new KeyEventArgs( key ) );
 			}
