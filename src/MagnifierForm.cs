@@ -101,7 +101,7 @@ namespace xoom.net
 				this.timerCallback = new TimerCallback(TimerTick);
 				// The timer is created stopped. InitializeCapture starts it once the capture
 				// objects exist.
-				this.timer = new System.Threading.Timer(this.timerCallback, null, Timeout.Infinite, 15);
+				this.timer = new System.Threading.Timer(this.timerCallback, null, Timeout.Infinite, TimerPeriod);
 
 				// set initial image magnification and width so that it does not lag
 				this.InitializeCapture( false );
@@ -279,7 +279,7 @@ namespace xoom.net
 		/// </summary>
 		private void InitializeCapture( bool reset )
 		{
-			timer.Change( Timeout.Infinite, 15 );
+			timer.Change( Timeout.Infinite, TimerPeriod );
 
 			try
 			{
@@ -296,7 +296,7 @@ namespace xoom.net
 				this.borderWidth = 1;
 				this.pixelColor = "000000";
 
-				screenDc = CreateDC( "DISPLAY", null, null, (IntPtr)0 );
+				screenDc = CreateDC( "DISPLAY", null, null, IntPtr.Zero );
 				screenGraphics = System.Drawing.Graphics.FromHdc( screenDc );
 				captureBitmap = new Bitmap( sourceSize, sourceSize, screenGraphics );
 				bitmapGraphics = System.Drawing.Graphics.FromImage( captureBitmap );
@@ -308,7 +308,7 @@ namespace xoom.net
 
 			// The timer restarts even if setup threw.
 			keyDelay = KeyDelayTicks;
-			timer.Change( 0, 15 );
+			timer.Change( 0, TimerPeriod );
 		}
 
 		/// <summary>
@@ -316,7 +316,7 @@ namespace xoom.net
 		/// </summary>
 		private void StopCapture()
 		{
-			timer.Change( Timeout.Infinite, 15 );
+			timer.Change( Timeout.Infinite, TimerPeriod );
 
 			try
 			{
@@ -349,7 +349,7 @@ namespace xoom.net
 				bitmapDc = bitmapGraphics.GetHdc();
 
 				// grab screen capture
-				BitBlt( bitmapDc, 0, 0, sourceSize, sourceSize, screenDc, sourceX, sourceY, 13369376 );
+				BitBlt( bitmapDc, 0, 0, sourceSize, sourceSize, screenDc, sourceX, sourceY, (int)CopyPixelOperation.SourceCopy );
 				
 				screenGraphics.ReleaseHdc(screenDc);
 				bitmapGraphics.ReleaseHdc(bitmapDc);
@@ -394,7 +394,7 @@ namespace xoom.net
 			try
 			{
 				string exeName = System.Windows.Forms.Application.ExecutablePath.Substring( System.Windows.Forms.Application.ExecutablePath.LastIndexOf("\\") + 1 );
-				RegistryKey runKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
+				RegistryKey runKey = Registry.CurrentUser.OpenSubKey(RunKeyPath);
 				bool enabled = ((string)runKey.GetValue( exeName )) == System.Windows.Forms.Application.ExecutablePath;
 				runKey.Close();
 				return enabled;
@@ -415,7 +415,7 @@ namespace xoom.net
 			try
 			{
 				string exeName = System.Windows.Forms.Application.ExecutablePath.Substring( System.Windows.Forms.Application.ExecutablePath.LastIndexOf("\\") + 1 );
-				RegistryKey runKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+				RegistryKey runKey = Registry.CurrentUser.OpenSubKey(RunKeyPath, true);
 				
 				if( enable == true )
 					runKey.SetValue( exeName, System.Windows.Forms.Application.ExecutablePath );
