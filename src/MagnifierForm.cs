@@ -218,9 +218,8 @@ namespace xoom.net
 					labelMousePosition.Text = "Cursor: x=" + (cursorX+1).ToString() + ", y=" + (cursorY+1).ToString();
 				} );
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string message = ex.Message;
 			}
 
 			isBusy = false;
@@ -301,9 +300,8 @@ namespace xoom.net
 				captureBitmap = new Bitmap( sourceSize, sourceSize, screenGraphics );
 				bitmapGraphics = System.Drawing.Graphics.FromImage( captureBitmap );
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string message = ex.Message;
 			}
 
 			// The timer restarts even if setup threw.
@@ -327,9 +325,8 @@ namespace xoom.net
 				screenGraphics.Dispose();
 				screenGraphics = null;
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string message = ex.Message;
 			}	
 		}
 
@@ -359,9 +356,8 @@ namespace xoom.net
 
 				mutex.Close();
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string message = ex.Message;
 			}
 		}
 
@@ -399,9 +395,8 @@ namespace xoom.net
 				runKey.Close();
 				return enabled;
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string message = ex.Message;
 				return false;
 			}
 		}
@@ -427,9 +422,8 @@ namespace xoom.net
 				
 				return true;
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				string message = ex.Message;
 				return false;
 			}
 		}
