@@ -47,7 +47,7 @@ namespace xoom.net
 			this.linkLabelBlog = new System.Windows.Forms.LinkLabel();
 			this.linkLabelXoom = new System.Windows.Forms.LinkLabel();
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);
-			base.SuspendLayout();
+			this.SuspendLayout();
 
 			this.linkLabelWebsite.BackColor = Color.Transparent;
 			this.linkLabelWebsite.Cursor = Cursors.Hand;
@@ -92,7 +92,7 @@ namespace xoom.net
 			this.Text = "about xoom";
 			this.TopMost = true;
 			this.Click += new System.EventHandler(this.AboutForm_Click);
-			base.ResumeLayout(false);
+			this.ResumeLayout(false);
 		}
 
 		private void AboutForm_Click(object sender, System.EventArgs e)

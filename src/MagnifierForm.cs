@@ -211,8 +211,8 @@ namespace xoom.net
 				{
 					CaptureScreen( sourceX, sourceY );
 							
-					base.Left = formLeft;
-					base.Top = formTop;
+					this.Left = formLeft;
+					this.Top = formTop;
 
 					// Coordinates are shown 1-based.
 					labelMousePosition.Text = "Cursor: x=" + (cursorX+1).ToString() + ", y=" + (cursorY+1).ToString();
@@ -466,7 +466,7 @@ namespace xoom.net
 			this.menuItemSeparator2 = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.trayIcon = new System.Windows.Forms.NotifyIcon(this.components);
-			base.SuspendLayout();
+			this.SuspendLayout();
 
 			this.labelMousePosition.BackColor = System.Drawing.Color.White;
 			this.labelMousePosition.Location = new System.Drawing.Point(1, 130);
@@ -558,7 +558,7 @@ namespace xoom.net
 			this.ShowInTaskbar = false;
 			this.Text = "xoom";
 			this.TopMost = true;
-			base.ResumeLayout(false);
+			this.ResumeLayout(false);
 		}
 
 		[STAThread]
